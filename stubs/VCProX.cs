@@ -110,7 +110,8 @@ namespace AxVCProX {
                         }
                     }
                     if (h.ContainsKey("Content-Length")) {
-                        r.Read(new char[int.Parse(h["Content-Length"])], 0, int.Parse(h["Content-Length"]));
+                        int length = int.Parse(h["Content-Length"]);
+                        r.Read(new char[length], 0, length);
                     }
                     string[] req = line.Split(' ');
                     byte[] answer = Encoding.UTF8.GetBytes(handle(req[0], 1 < req.Length ? req[1] : "", h, ((IPEndPoint)c.Client.RemoteEndPoint).Address, sessions));

@@ -155,8 +155,7 @@ namespace RTSP_MultiTrans {
         [Fact]
         public void playSendsTheFileAsRtpAndTheListFollows() {
             using (App app = new App())
-            using (UdpClient rtp = new UdpClient(0))
-            using (UdpClient rtcp = new UdpClient(0)) {
+            using (UdpClient rtp = new UdpClient(0)) {
                 string url = song(app);
                 app.open();
                 Rtsp player = new Rtsp(app.port);
