@@ -48,6 +48,10 @@ namespace RTSP_MultiTrans {
 
         Dictionary<string, myTrans> transList;
         Dictionary<string, string> session2ulrMap;
+        /// <summary>
+        /// The receiverless transmitter remembered at the last tick.
+        /// </summary>
+        myTrans idleTrans;
 
 
         private void axvcproIPTransmitterX1_OnTransExCmd(object sender, IvcproIPTransmitterEvents_OnTransExCmdEvent e) {
@@ -131,6 +135,7 @@ namespace RTSP_MultiTrans {
         private void c_timer_update_Tick(object sender, EventArgs e) {
             int it = 0;
             myTrans T = null;
+            myTrans idle = null;
 
             c_button_close.Enabled = trans.Active;
             c_button_open.Enabled = !trans.Active;
@@ -154,10 +159,14 @@ namespace RTSP_MultiTrans {
                 c_lv_trans.Items[it].SubItems[1].Text = t.numReceivers + "/" + (t.BandWidth >> 10) + " kbps";
                 totalBW += t.BandWidth;
 
-                // A receiverless transmitter is remembered and removed after the loop, since the
-                // dictionary can't change while enumerated; at most one goes per tick.
+                // A receiverless transmitter is remembered, and removed after the loop at the next
+                // tick if it still has none, so one waiting for its SETUP stays; the dictionary can't
+                // change while enumerated, and at most one goes per tick.
                 if (1 > t.numReceivers) {
-                    T = t;
+                    if (idleTrans == t) {
+                        T = t;
+                    }
+                    idle = t;
                     c_lv_trans.Items[it].SubItems[2].Text = "";
                 } else {
                     info = "";
@@ -177,7 +186,9 @@ namespace RTSP_MultiTrans {
                 c_lv_trans.Items.RemoveAt(c_lv_trans.Items.Count - 1);
             }
 
+            idleTrans = idle;
             if (null != T) {
+                T.close();
                 transList.Remove(T.url);
             }
 
