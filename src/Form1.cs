@@ -18,7 +18,7 @@ namespace RTSP_MultiTrans {
             // Created before InitializeComponent, which wires the timer and transmitter events
             // that read them.
             transList = new Dictionary<string, myTrans>();
-            session2ulrMap = new Dictionary<string, string>();
+            session2urlMap = new Dictionary<string, string>();
             InitializeComponent();
         }
 
@@ -47,7 +47,7 @@ namespace RTSP_MultiTrans {
         }
 
         Dictionary<string, myTrans> transList;
-        Dictionary<string, string> session2ulrMap;
+        Dictionary<string, string> session2urlMap;
         /// <summary>
         /// The receiverless transmitter remembered at the last tick.
         /// </summary>
@@ -74,8 +74,8 @@ namespace RTSP_MultiTrans {
                 case unaIPTransExCmd.ectPause:
                 case unaIPTransExCmd.ectTeardown:
                     // These commands carry only the session id; its URL was stored at setup.
-                    if (session2ulrMap.ContainsKey(p_session)) {
-                        p_url = session2ulrMap[p_session];
+                    if (session2urlMap.ContainsKey(p_session)) {
+                        p_url = session2urlMap[p_session];
                     }
                     break;
                 default:
@@ -112,7 +112,7 @@ namespace RTSP_MultiTrans {
                         break;
                     case unaIPTransExCmd.ectSetup:
                         T.destAddSession(p_userData, p_session, e.udata);
-                        session2ulrMap[p_session] = p_url;
+                        session2urlMap[p_session] = p_url;
                         break;
                     case unaIPTransExCmd.ectTeardown:
                         T.destRemoveBySession("", p_session);
