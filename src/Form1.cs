@@ -12,7 +12,7 @@ namespace RTSP_MultiTrans {
         /// Control track name sent in the SDP; clients address the track as the stream URL plus
         /// "/cm1".
         /// </summary>
-        private const string c1 = "cm1";
+        private const string trackControl = "cm1";
 
         public Form1() {
             // Created before InitializeComponent, which wires the timer and transmitter events
@@ -82,8 +82,8 @@ namespace RTSP_MultiTrans {
                     p_url = e.data.Trim();
                     break;
             }
-            if (p_url.EndsWith("/" + c1)) {
-                p_url = p_url.Remove(p_url.Length - c1.Length - 1);
+            if (p_url.EndsWith("/" + trackControl)) {
+                p_url = p_url.Remove(p_url.Length - trackControl.Length - 1);
             }
 
             // Only GetLocal and GetSDP create a transmitter; other commands for unknown URLs are
@@ -107,8 +107,7 @@ namespace RTSP_MultiTrans {
                         e.data = T.getLocalPorts();
                         break;
                     case unaIPTransExCmd.ectGetSDP:
-                        // Must match c1 so track requests map back to this stream.
-                        e.data = T.SDP + "\r\na=control:cm1";
+                        e.data = T.SDP + "\r\na=control:" + trackControl;
                         break;
                     case unaIPTransExCmd.ectSetup:
                         T.destAddSession(p_userData, p_session, e.udata);
