@@ -67,7 +67,7 @@ namespace RTSP_MultiTrans {
             this.trans.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("trans.OcxState")));
             this.trans.Size = new System.Drawing.Size(545, 35);
             this.trans.TabIndex = 1;
-            this.trans.OnTransExCmd += new AxVCProX.IvcproIPTransmitterEvents_OnTransExCmdEventHandler(this.axvcproIPTransmitterX1_OnTransExCmd);
+            this.trans.OnTransExCmd += new AxVCProX.IvcproIPTransmitterEvents_OnTransExCmdEventHandler(this.trans_OnTransExCmd);
             // 
             // c_label_URI
             // 

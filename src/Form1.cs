@@ -54,7 +54,7 @@ namespace RTSP_MultiTrans {
         myTrans idleTrans;
 
 
-        private void axvcproIPTransmitterX1_OnTransExCmd(object sender, IvcproIPTransmitterEvents_OnTransExCmdEvent e) {
+        private void trans_OnTransExCmd(object sender, IvcproIPTransmitterEvents_OnTransExCmdEvent e) {
             string p_url = "";
             string p_session = e.data.Trim();
             string p_userData = "";
